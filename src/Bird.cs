@@ -131,6 +131,7 @@ public class Bird : MonoBehaviour {
 		InitAttack ();
 		InitCrying ();
         InitSearchThreadPrincess();
+        InitWaiting();
     }
 
 	/// <summary>
@@ -350,6 +351,21 @@ public class Bird : MonoBehaviour {
         };
     }
     
+    /// <summary>
+    /// The bird stays where it is for WaitPlayerOutsideTime, then a new state is chosen.
+    /// </summary>
+    void InitWaiting() {
+        float s_timer = 0f;
+
+        WaitSomewhere = () => {
+            s_timer += Time.deltaTime;
+            if (s_timer >= Inputs.WaitPlayerOutsideTime) {
+                s_timer = 0f;
+                ResetState();
+            }
+        };
+    }
+
     private enum AttackState {
         Spot,
         Attack,

@@ -32,6 +32,25 @@ public class GameTests
         Assert.True(condition());
     }
 
+    /// <summary>
+    /// What the audio stand-in printed while play ran.
+    /// </summary>
+    private static string Heard(Action<StringWriter> play)
+    {
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            play(output);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
     [Fact]
     public void WalkingAcceleratesFacesTheWayTheCameraFollowsAndAWallStops()
     {
@@ -207,21 +226,11 @@ public class GameTests
     [Fact]
     public void PrinceGetsPartsForItemsAndAllThreeEndTheGame()
     {
-        var output = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(output);
-        try
-        {
-            Type("up 40", "wait 10", "down 40", "right 40");
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        var heard = Heard(_ => Type("up 40", "wait 10", "down 40", "right 40"));
         Assert.True(Scene.Prince.Crown.enabled);
         Assert.False(Scene.Prince.Eyes.enabled || Scene.Prince.Hands.enabled);
         Assert.Equal((Item.Empty, Item.Empty), (Her.ItemPrimary, Her.ItemSecondary));
-        Assert.Contains("plays PrinceFix", output.ToString());
+        Assert.Contains("plays PrinceFix", heard);
 
         Type("left 120");
         Assert.Equal((Item.Threads, Item.Seed), (Her.ItemPrimary, Her.ItemSecondary));
@@ -233,22 +242,15 @@ public class GameTests
     [Fact]
     public void PeckHurtPickupAndRatDashPlayTheirClips()
     {
-        var output = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(output);
-        try
+        var heard = Heard(output =>
         {
             Type("left 30");
             Until(() => output.ToString().Contains("plays BirdHit"), 300);
             Her.transform.position = Rat.Instance.transform.position + new Vector3(2, 0);
             Until(() => output.ToString().Contains("plays CharacterHurt"), 100);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Contains("plays ItemPickup", output.ToString());
-        Assert.Contains("plays RatDash", output.ToString());
+        });
+        Assert.Contains("plays ItemPickup", heard);
+        Assert.Contains("plays RatDash", heard);
     }
 
     [Fact]

@@ -46,9 +46,13 @@ public class Bird : MonoBehaviour {
 
     void Start() {
 		// Damage interrupts any sequence. The state is set directly, bypassing GetState, which
-		// keeps any state other than None.
+		// keeps any state other than None. The interrupted closures are built again, so they
+		// start afresh afterwards.
 		BirdDamageZone.Instance.Damaged += () => {
 			ResetState ();
+			InitSeedEating ();
+			InitSearchThreadPrincess ();
+			InitWaiting ();
 			state = BirdState.HurtedByTooth;
 		};
 	}
@@ -156,14 +160,15 @@ public class Bird : MonoBehaviour {
 			if (s == SeedEatingState.Spot) {
 				s_timer += Time.deltaTime;
 				var t = Mathf.InverseLerp (0f, Inputs.EatSpotTime, s_timer);
-				// Spot descends 10 - 4 = 6 units, ending 4 above the seed. Peck measures from the
-				// start point 10 above, so it ends on the seed itself.
+				// Spot descends 10 - 4 = 6 units, ending 4 above the seed. Peck measures from
+				// there, so it ends on the seed itself.
 				transform.position = initialPosition - new Vector3 (0f, (beforeSpotShiftY - beforePeckShiftY) * t, 0f);
 
 				// The exact test works because Mathf.InverseLerp clamps to 1. With a zero duration
 				// it returns 0, so that phase never ends. Every duration must be above 0.
 				if (t == 1f) {
                     s_timer = 0f;
+                    initialPosition = transform.position;
                     s = SeedEatingState.WaitBeforePeck;                    
                 }
 			} else if (s == SeedEatingState.WaitBeforePeck) {
@@ -172,10 +177,10 @@ public class Bird : MonoBehaviour {
 
 				if (t == 1f) {
 					s_timer = 0f;
-                    // The draw is 0 to 99. With p <= EatScreamRandomness, a value of 30 screams 31
-                    // times in 100, and 0 still screams once in 100.
+                    // The draw is 0 to 99. With p < EatScreamRandomness, a value of 30 screams 30
+                    // times in 100, and 0 never screams.
                     var p = UnityEngine.Random.Range(0, 100);
-					if (p <= Inputs.EatScreamRandomness) {
+					if (p < Inputs.EatScreamRandomness) {
                         s = SeedEatingState.Scream;
                         // OnScream is called without a null check, so it needs a subscriber.
                         OnScream();
@@ -194,7 +199,7 @@ public class Bird : MonoBehaviour {
 			} else if (s == SeedEatingState.Peck) {
 				s_timer += Time.deltaTime;
 				var t = Mathf.InverseLerp (0f, Inputs.EatPeckTime, s_timer);
-                transform.position = initialPosition - new Vector3(0f, beforeSpotShiftY * t, 0f);
+                transform.position = initialPosition - new Vector3(0f, beforePeckShiftY * t, 0f);
 
                 if (t == 1f) {
                     OnPeck?.Invoke();

@@ -98,6 +98,8 @@ public class GameTests
         Assert.True(BirdAt.y > y);
         Assert.True(Her.transform.position.x < -0.4f);
         Assert.Equal("Normal", Scene.PrincessSprite.sprite.name);
+        Until(() => Bird.Instance.state == Bird.BirdState.EatingTheSeed, 200);
+        Assert.InRange(BirdAt.y - Seed.Instance.transform.position.y, 9.5f, 10f);
     }
 
     [Fact]
@@ -148,7 +150,11 @@ public class GameTests
         Until(() => BirdAt.y == seed.y + 4, 100);
         Type("wait 25");
         Assert.Equal(seed.y + 4, BirdAt.y);
-        Until(() => BirdAt.y == seed.y, 100);
+        Until(() =>
+        {
+            Assert.True(BirdAt.y <= seed.y + 4);
+            return BirdAt.y == seed.y;
+        }, 100);
         Assert.True(Bird.Instance.GetComponent<Collider2D>().enabled);
         Until(() => Bird.Instance.state == Bird.BirdState.None, 60);
         Assert.Equal(seed.y + 10, BirdAt.y);

@@ -16,7 +16,8 @@ public class Gameplay : MonoBehaviour
     public Action OnPrinceFix;
 
     /// <summary>
-    /// Static, so entries are shared by every instance, and nothing here ever removes them.
+    /// Static, so entries are shared by every instance. Awake empties it, so a loaded scene keeps
+    /// none of the destroyed objects of the one before.
     /// </summary>
     private static List<ObjectToDraw> ObjectsToDraw = new List<ObjectToDraw>();
     private static IEnumerable<ObjectToDraw> order;
@@ -60,6 +61,7 @@ public class Gameplay : MonoBehaviour
     {
         // Set in Awake because the Princess item setters and handlers read Gameplay.Instance.
         Instance = this;
+        ObjectsToDraw.Clear();
         // Assumes Princess.Instance is already set when this Awake runs.
         HP.text = Princess.Instance.Inputs.InitialHP.ToString();
     }

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Marks where the bird or the prince starts. Bird and Prince subscribe in Awake; the zone raises
-/// its event with its own position in Start.
+/// its event with its own position in Start, then empties it, so a loaded scene keeps no handler
+/// of the destroyed objects of the one before.
 /// </summary>
 public class StartZone : MonoBehaviour
 {
@@ -15,8 +16,14 @@ public class StartZone : MonoBehaviour
     private void Start()
     {
         if (IsPrinceStart)
+        {
             OnPrinceStart(transform.position);
+            OnPrinceStart = null;
+        }
         else
+        {
             OnBirdStart(transform.position);
+            OnBirdStart = null;
+        }
     }
 }

@@ -209,6 +209,7 @@ public class GameTests
         Until(() => hp.text == "0", 100);
         Assert.NotSame(first, Her);
         Assert.Equal("3", Gameplay.Instance.HP.text);
+        Assert.InRange(Scene.PrincessSprite.sortingOrder, 1, 3);
     }
 
     [Fact]

@@ -51,6 +51,7 @@ public class ToothZone : MonoBehaviour
         Princess.Instance.OnUsedTooth += () =>
         {
             isUsing = true;
+            timer = 0;
             IsUsingChanged(true);
         };
     }

@@ -31,7 +31,7 @@ public class Bird : MonoBehaviour {
     public Action OnScream;
     public Action OnScreamEnd;
     public Action OnPeck;
-    public Bird.BirdInputs Inputs = new Bird.BirdInputs();
+    public BirdInputs Inputs = new BirdInputs();
 
     void Awake()
     {

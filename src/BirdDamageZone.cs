@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class BirdDamageZone : MonoBehaviour {
 	public static BirdDamageZone Instance;
-	public System.Action Damaged;
+	public Action Damaged;
 
 	void Awake() {
 		Instance = this;

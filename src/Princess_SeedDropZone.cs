@@ -23,7 +23,7 @@ public class Princess_SeedDropZone : MonoBehaviour
         StartCoroutine(DisableColliderIfActive());
     }
 
-    private System.Collections.IEnumerator DisableColliderIfActive()
+    private IEnumerator DisableColliderIfActive()
     {
         while (true)
         {

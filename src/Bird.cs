@@ -336,7 +336,7 @@ public class Bird : MonoBehaviour {
     void InitSearchThreadPrincess() {
         float s_timer = -1f;
         Vector3 startPosition = Vector3.zero;
-        Vector3 somePosition = Vector3.zero;
+        Vector3 searchTarget = Vector3.zero;
 
         SearchingForThreadedPrincess = () => {
             if (s_timer == -1f) {
@@ -344,11 +344,11 @@ public class Bird : MonoBehaviour {
                 startPosition = transform.position;
                 // onUnitSphere is a 3D unit vector, so the target is exactly 5 units from the
                 // princess, z included.
-                somePosition = Princess.Instance.transform.position + UnityEngine.Random.onUnitSphere * 5f;
+                searchTarget = Princess.Instance.transform.position + UnityEngine.Random.onUnitSphere * 5f;
             }
             s_timer += Time.deltaTime;
             var t = Mathf.InverseLerp(0f, Inputs.SearchStepTime, s_timer);
-            transform.position = Vector3.Lerp(startPosition, somePosition, t);
+            transform.position = Vector3.Lerp(startPosition, searchTarget, t);
             if (t == 1f) {
                 s_timer = -1f;
                 ResetState();
